@@ -79,6 +79,7 @@ namespace BibleCodeSearch
         {
             // Words and text are decoded as Windows-1251 so Cyrillic letters pass char.IsLetter
             // and ToUpper.
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             Console.InputEncoding = Encoding.GetEncoding("windows-1251");
             int numberOfWords = int.Parse(Console.ReadLine());
             string[] readWords = new string[numberOfWords];
