@@ -87,11 +87,11 @@ namespace BibleCodeSearch.Tests
     public class TextTests
     {
         [Fact]
-        public void FindsLowerCaseWordsAmongSpacesDigitsPunctuationAndMixedCase()
+        public void FindsLowerCaseWordsForwardsAndBackwardsAmongSpacesDigitsPunctuationAndMixedCase()
         {
-            string[] output = SearchProgram.Run("2\nabc\nfox\n2\nThe quick brown fox, 42 jumps over\nthe lazy DOG abc!\n");
+            string[] output = SearchProgram.Run("3\nabc\nfox\ngod\n2\nThe quick brown fox, 42 jumps over\nthe lazy DOG abc!\n");
 
-            Assert.Equal(new[] { "abc", "fox" }, SearchProgram.FoundWords(output));
+            Assert.Equal(new[] { "abc", "fox", "god" }, SearchProgram.FoundWords(output));
             SearchProgram.AssertGridFromText(output, "THEQUICKBROWNFOXJUMPSOVERTHELAZYDOGABC");
         }
 
