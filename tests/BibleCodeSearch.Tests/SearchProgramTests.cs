@@ -69,7 +69,8 @@ namespace BibleCodeSearch.Tests
         }
 
         /// <summary>
-        /// Checks that the printed grid holds the given letters row by row from the printed index.
+        /// Checks that the printed grid holds the given letters row by row from the printed index;
+        /// cells past the end of the text hold '\0'.
         /// </summary>
         public static void AssertGridFromText(string[] output, string letters)
         {
@@ -77,6 +78,7 @@ namespace BibleCodeSearch.Tests
             int index = int.Parse(header[0]);
             int rows = int.Parse(header[1]);
             int cols = int.Parse(header[2]);
+            letters = letters.PadRight(index + rows * cols, '\0');
             for (int row = 0; row < rows; row++)
             {
                 Assert.Equal(letters.Substring(index + row * cols, cols), output[1 + row]);
