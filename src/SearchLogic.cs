@@ -187,7 +187,12 @@ namespace BibleCodeSearch
             // Total run time is held near 19.5 seconds: setup time and thread start time are
             // subtracted from the sleep; a negative result is clamped to zero.
             Thread.Sleep(Math.Max(0, 19500 - timeElapsed - (int)timerForThreds.Elapsed.TotalMilliseconds));
-            PrintMatrix();
+            // Workers are still running; the lock keeps them from replacing the best result while
+            // its index, grid and words are printed.
+            lock (locker)
+            {
+                PrintMatrix();
+            }
             // The process exits right after printing, so worker threads are never joined and the
             // line after this one never runs.
             Environment.Exit(0);
