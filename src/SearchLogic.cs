@@ -401,13 +401,13 @@ namespace BibleCodeSearch
                 {
 
                     // DOWN AND RIGHT
-                    for (byte colMovement = minStep; colMovement <= (matrix.GetLength(0) - i - 1) / (wordLenght - 1); colMovement++)
+                    for (byte rowMovement = minStep; rowMovement <= (matrix.GetLength(0) - i - 1) / (wordLenght - 1); rowMovement++)
                     {
-                        for (byte rowMovement = minStep; rowMovement <= (matrix.GetLength(1) - j - 1) / (wordLenght - 1); rowMovement++)
+                        for (byte colMovement = minStep; colMovement <= (matrix.GetLength(1) - j - 1) / (wordLenght - 1); colMovement++)
                         {
                             // A zero step in both directions would not move, so that pair is
                             // skipped.
-                            if (!(rowMovement == 0) || !(colMovement == 0))
+                            if (!(colMovement == 0) || !(rowMovement == 0))
                             {
                                 rowIndex = i;
                                 colIndex = j;
@@ -419,12 +419,12 @@ namespace BibleCodeSearch
                                     stringBuilder.Append(matrix[rowIndex, colIndex]);
                                     indexer[0, stringBuilder.Length - 1] = rowIndex;
                                     indexer[1, stringBuilder.Length - 1] = colIndex;
-                                    rowIndex += colMovement;
-                                    colIndex += rowMovement;
+                                    rowIndex += rowMovement;
+                                    colIndex += colMovement;
                                     // Byte addition wraps past 255; a wrapped index would fall
                                     // below its previous value, and these checks stop the walk.
-                                    if (rowIndex - colMovement < 0) break;
-                                    if (colIndex - rowMovement < 0) break;
+                                    if (rowIndex - rowMovement < 0) break;
+                                    if (colIndex - colMovement < 0) break;
 
                                 }
 
@@ -435,15 +435,15 @@ namespace BibleCodeSearch
                     }
 
                     // DOWN AND LEFT
-                    for (byte colMovement = minStep; colMovement <= (matrix.GetLength(0) - i - 1) / (wordLenght-1); colMovement++)
+                    for (byte rowMovement = minStep; rowMovement <= (matrix.GetLength(0) - i - 1) / (wordLenght-1); rowMovement++)
                     {
                         // Leftward steps are limited by the current column j, since the line moves
                         // toward column 0.
-                        for (byte rowMovement = minStep; rowMovement <= j / (wordLenght-1); rowMovement++)
+                        for (byte colMovement = minStep; colMovement <= j / (wordLenght-1); colMovement++)
                         {
                             // Both steps must be nonzero here, so pure vertical and pure
                             // horizontal lines are checked only in the down-right pass.
-                            if (rowMovement!= 0 && colMovement != 0 && rowMovement<maxStep && colMovement < maxStep)
+                            if (colMovement!= 0 && rowMovement != 0 && colMovement<maxStep && rowMovement < maxStep)
                             {
                                 rowIndex = i;
                                 colIndex = j;
@@ -453,12 +453,12 @@ namespace BibleCodeSearch
                                     stringBuilder.Append(matrix[rowIndex, colIndex]);
                                     indexer[0, stringBuilder.Length - 1] = rowIndex;
                                     indexer[1, stringBuilder.Length - 1] = colIndex;
-                                    rowIndex += colMovement;
-                                    colIndex -= rowMovement;
-                                    if (rowIndex - colMovement < 0) break;
+                                    rowIndex += rowMovement;
+                                    colIndex -= colMovement;
+                                    if (rowIndex - rowMovement < 0) break;
                                     // Subtraction below zero wraps the byte to a large value; this
                                     // stops the walk when that happens.
-                                    if (colIndex + rowMovement > matrix.GetLength(1) - 1) break;
+                                    if (colIndex + colMovement > matrix.GetLength(1) - 1) break;
                                 }
 
                                 CheckThisLine(stringBuilder, indexer, ref allWords);
