@@ -489,19 +489,19 @@ namespace BibleCodeSearch
                     {
                         item.IsFound = true;
 
-                        StringBuilder tadaa = new StringBuilder(40);
-                        tadaa.Append(item.OWord);
-                        tadaa.Append(" ");
-                        tadaa.Append(indexer[0, indexOfFoundWord].ToString());
-                        tadaa.Append(" ");
-                        tadaa.Append(indexer[1, indexOfFoundWord].ToString());
-                        tadaa.Append(" ");
+                        StringBuilder found = new StringBuilder(40);
+                        found.Append(item.OWord);
+                        found.Append(" ");
+                        found.Append(indexer[0, indexOfFoundWord].ToString());
+                        found.Append(" ");
+                        found.Append(indexer[1, indexOfFoundWord].ToString());
+                        found.Append(" ");
                         // The step is the difference between the first two letter positions of the
                         // match, which holds because every word has at least two letters.
-                        tadaa.Append(indexer[0, indexOfFoundWord + 1] - indexer[0, indexOfFoundWord]);
-                        tadaa.Append(" ");
-                        tadaa.Append(indexer[1, indexOfFoundWord + 1] - indexer[1, indexOfFoundWord]);
-                        item.PrintableWord = tadaa.ToString();
+                        found.Append(indexer[0, indexOfFoundWord + 1] - indexer[0, indexOfFoundWord]);
+                        found.Append(" ");
+                        found.Append(indexer[1, indexOfFoundWord + 1] - indexer[1, indexOfFoundWord]);
+                        item.PrintableWord = found.ToString();
                     }
                     else
                     {
