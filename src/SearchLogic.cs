@@ -25,7 +25,7 @@ namespace BibleCodeSearch
         /// Shortest word length, at least 2; it divides the step bounds, so a value of 1 would
         /// divide by zero.
         /// </summary>
-        static byte wordLenght;
+        static byte minWordLength;
 
         /// <summary>
         /// Starts empty so any grid with one found word replaces it.
@@ -106,10 +106,10 @@ namespace BibleCodeSearch
                     minWord = preparedWords[i].Length;
                 }
             }
-            wordLenght = (byte) minWord;
-            if (wordLenght <= 1)
+            minWordLength = (byte) minWord;
+            if (minWordLength <= 1)
             {
-                wordLenght = 2;
+                minWordLength = 2;
             }
 
             // Only letters are kept and upper-cased; spaces, digits and punctuation are dropped
@@ -223,7 +223,7 @@ namespace BibleCodeSearch
                             // Advances the start offset while the grid still fits inside the
                             // remaining text; grids with fewer cells than the shortest word are
                             // skipped.
-                            if (length - index - (row * col) > 0 && row * col >= wordLenght)
+                            if (length - index - (row * col) > 0 && row * col >= minWordLength)
                             {
                                 index++;
                             }
@@ -401,9 +401,9 @@ namespace BibleCodeSearch
                 {
 
                     // DOWN AND RIGHT
-                    for (byte rowMovement = minStep; rowMovement <= (matrix.GetLength(0) - i - 1) / (wordLenght - 1); rowMovement++)
+                    for (byte rowMovement = minStep; rowMovement <= (matrix.GetLength(0) - i - 1) / (minWordLength - 1); rowMovement++)
                     {
-                        for (byte colMovement = minStep; colMovement <= (matrix.GetLength(1) - j - 1) / (wordLenght - 1); colMovement++)
+                        for (byte colMovement = minStep; colMovement <= (matrix.GetLength(1) - j - 1) / (minWordLength - 1); colMovement++)
                         {
                             // A zero step in both directions would not move, so that pair is
                             // skipped.
@@ -435,11 +435,11 @@ namespace BibleCodeSearch
                     }
 
                     // DOWN AND LEFT
-                    for (byte rowMovement = minStep; rowMovement <= (matrix.GetLength(0) - i - 1) / (wordLenght-1); rowMovement++)
+                    for (byte rowMovement = minStep; rowMovement <= (matrix.GetLength(0) - i - 1) / (minWordLength-1); rowMovement++)
                     {
                         // Leftward steps are limited by the current column j, since the line moves
                         // toward column 0.
-                        for (byte colMovement = minStep; colMovement <= j / (wordLenght-1); colMovement++)
+                        for (byte colMovement = minStep; colMovement <= j / (minWordLength-1); colMovement++)
                         {
                             // Both steps must be nonzero here, so pure vertical and pure
                             // horizontal lines are checked only in the down-right pass.
