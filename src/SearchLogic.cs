@@ -180,7 +180,7 @@ namespace BibleCodeSearch
             timerForThreds.Start();
             for (int threadIndex = 0; threadIndex < numberOfCPUCores; threadIndex++)
             {
-                Thread t = new Thread(ThreadJoB);
+                Thread t = new Thread(ThreadJob);
                 t.Start();
             }
             timerForThreds.Stop();
@@ -198,7 +198,7 @@ namespace BibleCodeSearch
             Environment.Exit(0);
             haveTimeOrMatrix = false;
         }
-        static void ThreadJoB()
+        static void ThreadJob()
         {
             // Each thread owns its Word objects because IsFound and PrintableWord are rewritten
             // for every grid.
@@ -478,13 +478,13 @@ namespace BibleCodeSearch
         static void CheckThisLine(StringBuilder sb, byte[,] indexer, ref List<Word> allWords)
         {
             int indexOfFoundWord;
-            string lineFromMatT = sb.ToString();
-            string reverseLineFromMatT = ReverseUsingCharArrayInline(lineFromMatT);
+            string lineFromMatrix = sb.ToString();
+            string reverseLineFromMatrix = ReverseUsingCharArrayInline(lineFromMatrix);
             foreach (Word item in allWords)
             {
                 if (!item.IsFound)
                 {
-                    indexOfFoundWord = lineFromMatT.IndexOf(item.OWord,0, StringComparison.Ordinal);
+                    indexOfFoundWord = lineFromMatrix.IndexOf(item.OWord,0, StringComparison.Ordinal);
                     if (indexOfFoundWord !=-1)
                     {
                         item.IsFound = true;
@@ -505,13 +505,13 @@ namespace BibleCodeSearch
                     }
                     else
                     {
-                        indexOfFoundWord = reverseLineFromMatT.IndexOf(item.OWord, 0, StringComparison.Ordinal);
+                        indexOfFoundWord = reverseLineFromMatrix.IndexOf(item.OWord, 0, StringComparison.Ordinal);
                         if (indexOfFoundWord != -1)
                         {
                             item.IsFound = true;
 
                             StringBuilder revFound = new StringBuilder(40);
-                            int lenght = reverseLineFromMatT.Length;
+                            int lenght = reverseLineFromMatrix.Length;
                             revFound.Append(item.OWord);
                             revFound.Append(" ");
                             // In the reversed line, offset k maps to forward position length − k −
