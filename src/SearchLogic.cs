@@ -384,8 +384,7 @@ namespace BibleCodeSearch
                 }
             }
 
-            Result result = new Result(matrix, foundWords);
-            return result;
+            return new Result(matrix, foundWords);
         }
         static void FindRows(char[,] matrix, ref List<Word> allWords)
         {
