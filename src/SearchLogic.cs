@@ -510,20 +510,20 @@ namespace BibleCodeSearch
                             item.IsFound = true;
 
                             StringBuilder revFound = new StringBuilder(40);
-                            int lenght = reverseLineFromMatrix.Length;
+                            int lineLength = reverseLineFromMatrix.Length;
                             revFound.Append(item.OWord);
                             revFound.Append(" ");
                             // In the reversed line, offset k maps to forward position length − k −
                             // 1; that is where the reversed match starts.
-                            revFound.Append(indexer[0, lenght-indexOfFoundWord - 1].ToString());
+                            revFound.Append(indexer[0, lineLength-indexOfFoundWord - 1].ToString());
                             revFound.Append(" ");
-                            revFound.Append(indexer[1, lenght - indexOfFoundWord - 1].ToString());
+                            revFound.Append(indexer[1, lineLength - indexOfFoundWord - 1].ToString());
                             revFound.Append(" ");
                             // The step points back toward earlier letters of the line, so it is
                             // the negative of the walk direction.
-                            revFound.Append(indexer[0, lenght - indexOfFoundWord - 2] - indexer[0, lenght - indexOfFoundWord - 1]);
+                            revFound.Append(indexer[0, lineLength - indexOfFoundWord - 2] - indexer[0, lineLength - indexOfFoundWord - 1]);
                             revFound.Append(" ");
-                            revFound.Append(indexer[1, lenght - indexOfFoundWord - 2] - indexer[1, lenght - indexOfFoundWord - 1]);
+                            revFound.Append(indexer[1, lineLength - indexOfFoundWord - 2] - indexer[1, lineLength - indexOfFoundWord - 1]);
                             item.PrintableWord = revFound.ToString();
                         }
                     }
